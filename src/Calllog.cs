@@ -3,13 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace VelroMex
 {
-    [Guid("cf2a513f-534b-4008-9c0c-6c9a62141490"),
-    InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    [ComVisible(true)]
-    public interface Callloginterface
-    {
-
-    }
     /// <summary>
     /// AutoDual exposes every public property to COM clients through both late-bound and
     /// early-bound calls.
@@ -17,7 +10,7 @@ namespace VelroMex
     [ClassInterface(ClassInterfaceType.AutoDual)]
     [ComSourceInterfaces(typeof(Callloginterface))]
     [ProgId("LorrafenSerial.Callog")]
-    public class Calllog
+    public class Calllog : Callloginterface
     {
         /// <summary>
         /// The string fields start empty rather than null, so COM readers always get a string.
