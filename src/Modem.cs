@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
 
@@ -30,6 +31,10 @@ namespace VelroMex
         protected int lineCount;
         protected bool rawdata = false;
         protected int tryNumber;
+        /// <summary>
+        /// What the box has sent after the last whole record.
+        /// </summary>
+        protected string received = string.Empty;
 
         /// <summary>
         /// Scans the ports of this machine, as SerialPort.GetPortNames() lists them.
@@ -138,6 +143,8 @@ namespace VelroMex
                     port = name;
                     baudrate = rate;
                     lineCount = states.Length;
+                    received = string.Empty;
+                    sp.DataReceived += port_DataReceived;
                     return true;
                 }
             }
@@ -147,6 +154,103 @@ namespace VelroMex
             }
             sp.Dispose();
             return false;
+        }
+
+        /// <summary>
+        /// Cuts what the box sends, in whatever chunks it arrives, into records at each
+        /// clsDefinition.ENDString and raises DataReceive for each call record. While Rawdata is
+        /// true each text is raised through Data as it arrives.
+        /// </summary>
+        protected void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
+        {
+            string text;
+            try
+            {
+                text = ((SerialPort)sender).ReadExisting();
+            }
+            catch (InvalidOperationException)
+            {
+                // closeport closed the port meanwhile.
+                return;
+            }
+            if (rawdata)
+                ((InterfacePattern)this).Data(text);
+
+            received += text;
+            int end;
+            while ((end = received.IndexOf(clsDefinition.ENDString)) >= 0)
+            {
+                Calllog calllog = ReadRecord(received.Substring(0, end));
+                received = received.Substring(end + clsDefinition.ENDString.Length);
+                if (calllog != null)
+                    ((InterfacePattern)this).DataReceive(calllog);
+            }
+        }
+
+        /// <summary>
+        /// Makes a Calllog of a call record: the line number, then comma-separated items, each an
+        /// event word or Key=value. Returns null when the first field is not a line number from 1
+        /// to LineCount.
+        /// </summary>
+        protected Calllog ReadRecord(string record)
+        {
+            string[] items = record.Split(',');
+            int line;
+            if (!int.TryParse(items[0], out line) || line < 1 || line > lineCount)
+                return null;
+
+            // Idle, Busy, Ringing, Calling
+            string[] status = clsDefinition.callStatus.Split(',');
+            DateTime now = DateTime.Now;
+            PersianCalendar persian = new PersianCalendar();
+            Calllog calllog = new Calllog();
+            calllog.LineNumber = line;
+            calllog.Date = now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+            calllog.Time = now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
+            calllog.PersianDate = string.Format(CultureInfo.InvariantCulture, "{0:0000}/{1:00}/{2:00}",
+                persian.GetYear(now), persian.GetMonth(now), persian.GetDayOfMonth(now));
+
+            for (int i = 1; i < items.Length; i++)
+            {
+                int equals = items[i].IndexOf('=');
+                string key = equals < 0 ? items[i] : items[i].Substring(0, equals);
+                string value = equals < 0 ? string.Empty : items[i].Substring(equals + 1);
+                switch (key)
+                {
+                    case clsDefinition.Ringing:
+                        calllog.Status = status[2];
+                        break;
+                    case clsDefinition.HookOff:
+                        calllog.Hookoff = true;
+                        calllog.Hookon = false;
+                        calllog.USE = true;
+                        calllog.Status = status[1];
+                        break;
+                    case clsDefinition.HookOn:
+                        calllog.Hookon = true;
+                        calllog.Hookoff = false;
+                        calllog.USE = false;
+                        calllog.Status = status[0];
+                        break;
+                    case clsDefinition.Dialling:
+                        calllog.DialNumber = value;
+                        calllog.USE = true;
+                        calllog.Status = status[3];
+                        break;
+                    case clsDefinition.RingingCount:
+                        calllog.Rings = value;
+                        break;
+                    case clsDefinition.CallerID:
+                        calllog.Number = value;
+                        break;
+                    case clsDefinition.callTime:
+                        int seconds;
+                        int.TryParse(value, out seconds);
+                        calllog.Duration = seconds;
+                        break;
+                }
+            }
+            return calllog;
         }
 
         public void SetRawData(bool param)
