@@ -78,10 +78,11 @@ namespace VelroMex
                 // more devices.
                 while (Native.SetupDiEnumDeviceInfo(hDevInfo, i, ref structDevInfoData))
                 {
-                    // A failed read is ignored here. The empty check below decides whether the
-                    // device is skipped.
+                    // A failed read leaves the buffer empty, not holding the last device's value.
+                    // The empty check below decides whether the device is skipped.
                     if (!Native.SetupDiGetDeviceRegistryProperty(hDevInfo, structDevInfoData, Native.RegPropertyType.SPDRP_CLASS, 0, sClass, 1000, IntPtr.Zero))
                     {
+                        sClass.Length = 0;
                     }
 
                     if (!string.IsNullOrEmpty(sClass.ToString()))
@@ -91,10 +92,12 @@ namespace VelroMex
                         {
                             if (!Native.SetupDiGetDeviceRegistryProperty(hDevInfo, structDevInfoData, Native.RegPropertyType.SPDRP_FRIENDLYNAME, 0, sFriendlyName, 1000, IntPtr.Zero))
                             {
+                                sFriendlyName.Length = 0;
                             }
 
                             if (!Native.SetupDiGetDeviceRegistryProperty(hDevInfo, structDevInfoData, Native.RegPropertyType.SPDRP_DEVICEDESC, 0, sHardwareID, 1000, IntPtr.Zero))
                             {
+                                sHardwareID.Length = 0;
                             }
 
                             if (!string.IsNullOrEmpty(sHardwareID.ToString()) && !string.IsNullOrEmpty(sFriendlyName.ToString()))
@@ -105,8 +108,10 @@ namespace VelroMex
                                 {
                                     string sCom = string.Empty;
 
-                                    int nIndexOfCom = sFriendlyName.ToString().IndexOf("Com", StringComparison.OrdinalIgnoreCase);
-                                    // A friendly name that begins with "Com" at index 0 is never
+                                    // The last "Com" is taken, so a word such as "Communications"
+                                    // before the port name is passed over.
+                                    int nIndexOfCom = sFriendlyName.ToString().LastIndexOf("Com", StringComparison.OrdinalIgnoreCase);
+                                    // A friendly name whose only "Com" is at index 0 is never
                                     // matched, because the index has to be greater than 0.
                                     if (nIndexOfCom > 0)
                                     {

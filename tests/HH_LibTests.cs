@@ -9,6 +9,7 @@ public class HH_LibTests
         HH_Lib lib = new HH_Lib();
         Assert.True(lib.SetDeviceState("COM3"));
         Assert.True(lib.SetDeviceState("com3"));
+        Assert.True(lib.SetDeviceState("COM4"));
         Assert.False(lib.SetDeviceState("COM1"));
         Assert.False(lib.SetDeviceState("COM9"));
     }
