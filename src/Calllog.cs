@@ -16,7 +16,7 @@ namespace VelroMex
         /// The string fields start empty rather than null, so COM readers always get a string.
         /// </summary>
         protected string date = string.Empty;
-        protected string persian_data = string.Empty;
+        protected string persianDate = string.Empty;
         protected string time = string.Empty;
         protected string number = string.Empty;
         protected string dialNumber = string.Empty;
@@ -37,8 +37,8 @@ namespace VelroMex
 
         public string PersianDate
         {
-            get { return persian_data; }
-            internal set { persian_data = value; }
+            get { return persianDate; }
+            internal set { persianDate = value; }
         }
 
         public string Date
