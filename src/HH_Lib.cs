@@ -67,8 +67,8 @@ namespace VelroMex
                 // below should stay in step with these capacities.
                 StringBuilder sFriendlyName = new StringBuilder("");
                 sFriendlyName.Capacity = 1000;
-                StringBuilder sHardwareID = new StringBuilder("");
-                sHardwareID.Capacity = 1000;
+                StringBuilder sDeviceDesc = new StringBuilder("");
+                sDeviceDesc.Capacity = 1000;
                 StringBuilder sClass = new StringBuilder("");
                 sClass.Capacity = 1000;
 
@@ -95,16 +95,15 @@ namespace VelroMex
                                 sFriendlyName.Length = 0;
                             }
 
-                            if (!Native.SetupDiGetDeviceRegistryProperty(hDevInfo, structDevInfoData, Native.RegPropertyType.SPDRP_DEVICEDESC, 0, sHardwareID, 1000, IntPtr.Zero))
+                            if (!Native.SetupDiGetDeviceRegistryProperty(hDevInfo, structDevInfoData, Native.RegPropertyType.SPDRP_DEVICEDESC, 0, sDeviceDesc, 1000, IntPtr.Zero))
                             {
-                                sHardwareID.Length = 0;
+                                sDeviceDesc.Length = 0;
                             }
 
-                            if (!string.IsNullOrEmpty(sHardwareID.ToString()) && !string.IsNullOrEmpty(sFriendlyName.ToString()))
+                            if (!string.IsNullOrEmpty(sDeviceDesc.ToString()) && !string.IsNullOrEmpty(sFriendlyName.ToString()))
                             {
-                                // The device description, held in sHardwareID, must begin with
-                                // "USB".
-                                if (sHardwareID.ToString().ToUpper().StartsWith(cUsb))
+                                // The device description must begin with "USB".
+                                if (sDeviceDesc.ToString().ToUpper().StartsWith(cUsb))
                                 {
                                     string sCom = string.Empty;
 
@@ -175,8 +174,8 @@ namespace VelroMex
 
             // Both structs are copied into unmanaged memory for the pointer-taking calls.
             // fDeleteOld is false because the memory is newly allocated.
-            int iStructSize2 = Marshal.SizeOf(ppStruct);
-            IntPtr ptrPP = Marshal.AllocHGlobal(iStructSize2);
+            int iPropChangeParamsSize = Marshal.SizeOf(ppStruct);
+            IntPtr ptrPP = Marshal.AllocHGlobal(iPropChangeParamsSize);
             Marshal.StructureToPtr(ppStruct, ptrPP, false);
 
             int iDevInfoDataSize = Marshal.SizeOf(devInfoData);
